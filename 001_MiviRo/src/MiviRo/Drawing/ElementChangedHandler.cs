@@ -1,0 +1,4 @@
+namespace MiviRo.Drawing
+{
+    public delegate void ElementChangedHandler(Element element);
+}

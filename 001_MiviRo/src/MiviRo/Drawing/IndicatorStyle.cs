@@ -1,0 +1,14 @@
+namespace MiviRo.Drawing
+{
+    public enum IndicatorStyle
+    {
+        None,
+        Left,
+        Right,
+        LeftRight,
+        Up,
+        Down,
+        UpDown,
+        LeftRightUpDown
+    }
+}
