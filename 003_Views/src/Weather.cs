@@ -570,12 +570,12 @@ namespace MiviRo.Weather.Elements
             Children.Add(text);
 
             // Scroll indicators
-            Size upSize = ScrollIndicator.GetIndicatorSize(IndicatorStyle.ScrollUp);
-            ScrollIndicator up = new ScrollIndicator(changedHandler, new Rectangle(Bounds.Width - upSize.Width - 1, header.Bounds.Bottom + 1, upSize.Width, upSize.Height), IndicatorStyle.ScrollUp, text);
+            Size upSize = ScrollIndicator.GetIndicatorSize(IndicatorStyle.Up);
+            ScrollIndicator up = new ScrollIndicator(changedHandler, new Rectangle(Bounds.Width - upSize.Width - 1, header.Bounds.Bottom + 1, upSize.Width, upSize.Height), IndicatorStyle.Up, text);
             Children.Add(up);
 
-            Size downSize = ScrollIndicator.GetIndicatorSize(IndicatorStyle.ScrollDown);
-            ScrollIndicator down = new ScrollIndicator(changedHandler, new Rectangle(bounds.Width - downSize.Width - 1, text.Bounds.Bottom - downSize.Height - 1, downSize.Width, downSize.Height), IndicatorStyle.ScrollDown, text);
+            Size downSize = ScrollIndicator.GetIndicatorSize(IndicatorStyle.Down);
+            ScrollIndicator down = new ScrollIndicator(changedHandler, new Rectangle(bounds.Width - downSize.Width - 1, text.Bounds.Bottom - downSize.Height - 1, downSize.Width, downSize.Height), IndicatorStyle.Down, text);
             Children.Add(down);
         }
 

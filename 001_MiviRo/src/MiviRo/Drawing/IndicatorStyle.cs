@@ -9,6 +9,7 @@ namespace MiviRo.Drawing
         Up,
         Down,
         UpDown,
-        LeftRightUpDown
+        LeftRightUpDown,
+        Winged
     }
 }

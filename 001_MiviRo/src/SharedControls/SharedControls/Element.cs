@@ -6,8 +6,6 @@ using System.Diagnostics;
 using System.Text;
 
 namespace MiviRo.Drawing {
-    public delegate void ElementChangedHandler(Element element);
-
     public abstract class Element {
         protected ElementChangedHandler changedHandler;
         private Element parent = null;
@@ -20,19 +18,7 @@ namespace MiviRo.Drawing {
 
         public static Font DefaultFont = null;
         public static Font GetBestFontSize(Font font, int desiredHeight) {
-            LogFont lf = new LogFont();
-            lf.FaceName = font.Name;
-            lf.Height = desiredHeight;
-            if (font.Style == FontStyle.Bold)
-                lf.Weight = LogFontWeight.Bold;
-            else
-                lf.Weight = LogFontWeight.Normal;
-            lf.CharSet = LogFontCharSet.Default;
-            lf.OutPrecision = LogFontPrecision.Default;
-            lf.ClipPrecision = LogFontClipPrecision.Default;
-            lf.Quality = LogFontQuality.ClearType;
-            lf.PitchAndFamily = LogFontPitchAndFamily.Default;
-            return Font.FromLogFont(lf);
+            return new Font(font.Name, desiredHeight, font.Style == FontStyle.Bold ? FontStyle.Bold : FontStyle.Regular, GraphicsUnit.Pixel);
         }
 
         public Element() : this(null, new Rectangle(0, 0, 0, 0)) {

@@ -173,7 +173,7 @@ namespace MiviRo.Drawing {
             ArrayList lines = new ArrayList();
             Bitmap bmp = new Bitmap(1, 1);
             Graphics g = Graphics.FromImage(bmp);
-            string elipse = (options & StringFormatOptions.NoElipse) != 0 ? String.Empty : ((options & StringFormatOptions.EjupsisDots) != 0 ? ElipseString : ElipseChar);
+            string elipse = (options & StringFormatOptions.NoElipse) != 0 ? String.Empty : ((options & StringFormatOptions.ElipseString) != 0 ? ElipseString : ElipseChar);
             int elipseWidth = MeasureString(g, elipse, font).Width;
             int i = 0;
             size = new Size(0, 0);
