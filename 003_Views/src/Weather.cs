@@ -221,7 +221,7 @@ namespace MiviRo.Weather.Elements
 
     public class WeatherHeader : Element
     {
-        private static Color BackColor = Color.FromArgb(0x296DC1);
+        private static Color BackColor = Color.FromArgb(0x29, 0x6D, 0xC1);
 
         private LabelElement caption;
         private LabelElement temperature;
@@ -434,7 +434,7 @@ namespace MiviRo.Weather.Elements
 {
     public class SplashScene : Element
     {
-        private static Color BackColor = Color.FromArgb(0x666666);
+        private static Color BackColor = Color.FromArgb(0x66, 0x66, 0x66);
         private static Color ForeColor = Color.White;
         private static long last = 0;
         
@@ -484,7 +484,7 @@ namespace MiviRo.Weather.Elements
 
     public class ForecastDetailScene : Element
     {
-        private static Color TextColor = Color.FromArgb(0x333333);
+        private static Color TextColor = Color.FromArgb(0x33, 0x33, 0x33);
 
         private bool displayDay = true;
 

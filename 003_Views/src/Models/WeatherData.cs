@@ -29,7 +29,7 @@ namespace MiviRo.Weather.Models
         private static string GetFilePath()
         {
             string filePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
-            filePath += @"\UserData.xml";
+            filePath = Path.Combine(filePath, "UserData.xml");
             return filePath;
         }
 

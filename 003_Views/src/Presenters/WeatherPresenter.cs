@@ -46,7 +46,7 @@ namespace MiviRo.Weather.Presenters
 
         private void OnGetWeatherCompleted(object sender, WeatherEventArgs args)
         {
-            this.summaryView.InvokeOnUIThread(new EventHandler(GetWeatherCompleted), args);
+            this.summaryView.InvokeOnUIThread(new EventHandler(GetWeatherCompleted), args, EventArgs.Empty);
         }
 
         public void GetWeatherCompleted(object sender, EventArgs e)

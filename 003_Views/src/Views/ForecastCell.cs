@@ -13,8 +13,8 @@ namespace MiviRo.Weather.Elements
         private LabelElement low;
         private int margin = 0;
         private int contentHeight = 0;
-        private static Color BackColor = Color.FromArgb(0x296DC1);
-        private static Color HighColor = Color.FromArgb(0xFFE07E);
+        private static Color BackColor = Color.FromArgb(0x29, 0x6D, 0xC1);
+        private static Color HighColor = Color.FromArgb(0xFF, 0xE0, 0x7E);
         private static Color ForeColor = Color.White;
 
         private ForecastItem forecast;
