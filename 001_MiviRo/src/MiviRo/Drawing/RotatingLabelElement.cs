@@ -27,6 +27,8 @@ namespace MiviRo.Drawing
         public RotatingLabelElement(ElementChangedHandler handler, Rectangle bounds, Color backColor, Color foreColor, Font font, StringAlignment alignment, string[] textItems)  :
             base(handler, bounds, backColor, foreColor, font, alignment, (textItems != null && textItems.Length > 0) ? textItems[0] : string.Empty)
         {
+            this.textItems = textItems;
+            timer = new Timer(new TimerCallback(OnTimerTicked), null, DisplayTime, DisplayTime);
         }
 
         private void OnTimerTicked(object o)
