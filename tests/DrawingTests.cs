@@ -1,0 +1,56 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.Threading;
+using MiviRo.Drawing;
+using Xunit;
+
+namespace MiviRo.Weather.Tests
+{
+    public class DrawingTests
+    {
+        private static void WaitForText(LabelElement label, string text, Stopwatch clock, int notBefore, int by)
+        {
+            while (label.Text != text && clock.ElapsedMilliseconds < by)
+                Thread.Sleep(20);
+            Assert.Equal(text, label.Text);
+            Assert.True(clock.ElapsedMilliseconds >= notBefore);
+        }
+
+        [Fact]
+        public void RotatingLabelShowsEachTextInTurnForFiveSeconds()
+        {
+            int changes = 0;
+            Stopwatch clock = Stopwatch.StartNew();
+            RotatingLabelElement label = new RotatingLabelElement(delegate { changes++; }, new Rectangle(0, 0, 100, 20),
+                Color.Empty, Color.Black, SystemFonts.DefaultFont, StringAlignment.Near, new string[] { "first", "second" });
+            try
+            {
+                Assert.Equal("first", label.Text);
+                WaitForText(label, "second", clock, 4900, 8000);
+                Assert.Equal(1, changes);
+                WaitForText(label, "first", clock, 9900, 13000);
+                Assert.Equal(2, changes);
+            }
+            finally
+            {
+                label.Dispose();
+            }
+        }
+
+        [Fact]
+        public void StringFormatterWrapsAtWordsAndCutsASingleLineWithTheChosenEllipsis()
+        {
+            Font font = new Font(FontFamily.GenericSansSerif, 10f);
+            string text = "Snow showers likely after noon, then cloudy.";
+            StringFormatter wrapped = new StringFormatter(text, font, 90, StringFormatOptions.None);
+            Assert.True(wrapped.TextLines.Length > 1);
+            Assert.Equal(text, String.Join(" ", Array.ConvertAll(wrapped.TextLines, line => line.Text)));
+
+            StringFormatter cut = new StringFormatter(text, font, 90, StringFormatOptions.SingleLine | StringFormatOptions.ElipseString);
+            Assert.Single(cut.TextLines);
+            Assert.EndsWith("...", cut.TextLines[0].Text);
+            Assert.True(cut.Size.Width <= 90);
+        }
+    }
+}
