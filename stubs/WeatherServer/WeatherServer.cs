@@ -56,11 +56,6 @@ namespace MiviRo.Weather.Server
             listener.BeginGetContext(OnRequest, null);
         }
 
-        public void Stop()
-        {
-            listener.Close();
-        }
-
         private void OnRequest(IAsyncResult result)
         {
             HttpListenerContext context;
@@ -68,7 +63,7 @@ namespace MiviRo.Weather.Server
             {
                 context = listener.EndGetContext(result);
             }
-            catch (Exception) // the listener was stopped
+            catch (Exception) // the listener was closed
             {
                 return;
             }
