@@ -51,6 +51,10 @@ namespace MiviRo.Weather.Tests
             Assert.Single(cut.TextLines);
             Assert.EndsWith("...", cut.TextLines[0].Text);
             Assert.True(cut.Size.Width <= 90);
+
+            StringFormatter cutWithChar = new StringFormatter(text, font, 90, StringFormatOptions.SingleLine);
+            Assert.Single(cutWithChar.TextLines);
+            Assert.EndsWith("…", cutWithChar.TextLines[0].Text);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace MiviRo.Drawing {
             Right = 0x002
         };
 
-        private const string ElipseChar = "Ö";
+        private const string ElipseChar = "…";
         private const string ElipseString = "...";
 
         private string text;
