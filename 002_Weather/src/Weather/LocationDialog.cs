@@ -223,6 +223,7 @@ namespace MiviRo.Weather
          // 
          this.cityComboBox.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
+         this.cityComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
          this.cityComboBox.Location = new System.Drawing.Point(8, 79);
          this.cityComboBox.Name = "cityComboBox";
          this.cityComboBox.Size = new System.Drawing.Size(159, 22);
