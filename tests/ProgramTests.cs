@@ -201,12 +201,12 @@ namespace MiviRo.Weather.Tests
         [Fact]
         public void UpdateFetchesTheCurrentLocationAgain()
         {
-            using (App app = App.Start("33101"))
+            using (App app = App.Start("10001"))
             {
                 WeatherInfo before = app.Data.Weather;
                 App.Click(app.Main, "updateMenuItem");
                 App.WaitFor(() => app.Data.Weather != before);
-                Assert.Equal("Miami", app.Data.Weather.Location.City);
+                Assert.Equal("New York", app.Data.Weather.Location.City);
                 Assert.True(App.Field<MenuItem>(app.Main, "updateMenuItem").Enabled);
             }
         }
@@ -223,9 +223,14 @@ namespace MiviRo.Weather.Tests
         }
 
         [Fact]
-        public void AnUnknownZipOrNoServerCompletesWithANegativeCodeAndAMessage()
+        public void ANoticeComesWithTheWeatherWhileAnUnknownZipOrNoServerGivesANegativeCodeAndAMessage()
         {
             Assert.NotNull(App.Server);
+            WeatherEventArgs notice = Fetch("33101");
+            Assert.Equal(2, notice.ResponseCode);
+            Assert.Equal("Forecasts for Miami are updated twice a day.", notice.ResponseMessage);
+            Assert.Equal("Miami", notice.Weather.Location.City);
+
             WeatherEventArgs unknown = Fetch("11111");
             Assert.True(unknown.ResponseCode < 0);
             Assert.Equal("No weather is known for the zip code 11111.", unknown.ResponseMessage);

@@ -21,7 +21,7 @@ namespace MiviRo.Weather.Server
 
         private class Place
         {
-            public string[] Fields; // zip, code, city, state, temperature, conditions, icon
+            public string[] Fields; // zip, code, city, state, temperature, conditions, icon, and a notice where one is given
             public List<Part[]> Days = new List<Part[]>(); // day part, night part
         }
 
@@ -87,7 +87,13 @@ namespace MiviRo.Weather.Server
                 return String.Join("&", pairs.ToArray());
             }
 
-            Add(pairs, "response_code", "0");
+            if (place.Fields.Length > 7)
+            {
+                Add(pairs, "response_code", "2");
+                Add(pairs, "response_message", place.Fields[7]);
+            }
+            else
+                Add(pairs, "response_code", "0");
             Add(pairs, "zip_code", zipCode);
             Add(pairs, "city", place.Fields[2]);
             Add(pairs, "state", place.Fields[3]);
