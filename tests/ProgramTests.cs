@@ -27,14 +27,29 @@ namespace MiviRo.Weather.Tests
             return App.Field<LabelElement>(App.Field<WeatherHeader>(scene, "header"), label).Text;
         }
 
+        private static Bitmap Draw(Element scene)
+        {
+            Bitmap bitmap = new Bitmap(scene.Size.Width, scene.Size.Height);
+            using (Graphics g = Graphics.FromImage(bitmap))
+                scene.Draw(g, Point.Empty, new Rectangle(Point.Empty, scene.Size));
+            return bitmap;
+        }
+
         private static Color Pixel(Element scene, int x, int y)
         {
-            using (Bitmap bitmap = new Bitmap(scene.Size.Width, scene.Size.Height))
-            using (Graphics g = Graphics.FromImage(bitmap))
-            {
-                scene.Draw(g, Point.Empty, new Rectangle(Point.Empty, scene.Size));
+            using (Bitmap bitmap = Draw(scene))
                 return bitmap.GetPixel(x, y);
-            }
+        }
+
+        // the lower part of a drawn scene holds a pixel of that colour
+        private static bool LowerPartHolds(Element scene, Color color)
+        {
+            using (Bitmap bitmap = Draw(scene))
+                for (int y = bitmap.Height * 3 / 4; y < bitmap.Height; y++)
+                    for (int x = 0; x < bitmap.Width; x++)
+                        if (bitmap.GetPixel(x, y).ToArgb() == color.ToArgb())
+                            return true;
+            return false;
         }
 
         [Fact]
@@ -44,6 +59,9 @@ namespace MiviRo.Weather.Tests
             {
                 Assert.Same(App.Field<SplashScene>(app.Main, "splashScene"), App.Field<Element>(app.Main, "currentScene"));
                 Assert.Equal(Color.FromArgb(0x66, 0x66, 0x66), Pixel(App.Field<SplashScene>(app.Main, "splashScene"), 5, 5));
+                // the logo, loaded through ImageUtil.LoadImage, and under it the memory and version lines
+                Assert.Equal(WeatherApp.LogoSize, WeatherApp.Logo.Size);
+                Assert.True(LowerPartHolds(App.Field<SplashScene>(app.Main, "splashScene"), Color.White));
                 Assert.False(App.Field<MenuItem>(app.Main, "updateMenuItem").Enabled);
             }
             using (App app = App.Start("98101"))

@@ -304,7 +304,7 @@ namespace MiviRo.Drawing
         /// <returns>A bitmap created from the stream of the png.</returns>
         public static Bitmap LoadImage(string name)
         {
-            MemoryStream stream = (MemoryStream)Assembly.GetCallingAssembly().GetManifestResourceStream(name);
+            Stream stream = Assembly.GetCallingAssembly().GetManifestResourceStream(name);
             return LoadImage(stream, 0, 0);
         }
 
@@ -321,7 +321,7 @@ namespace MiviRo.Drawing
         /// <returns>A bitmap created from the stream of the png.</returns>
         public static Bitmap LoadImage(string name, int width, int height)
         {
-            MemoryStream stream = (MemoryStream)Assembly.GetCallingAssembly().GetManifestResourceStream(name);
+            Stream stream = Assembly.GetCallingAssembly().GetManifestResourceStream(name);
             return LoadImage(stream, width, height);
         }
 
