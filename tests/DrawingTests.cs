@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Drawing;
 using System.Threading;
+using System.Threading.Tasks;
 using MiviRo.Drawing;
 using Xunit;
 
@@ -39,6 +40,23 @@ namespace MiviRo.Weather.Tests
         }
 
         [Fact]
+        public void AChangedElementInvalidatesItsOldAndNewPlaceOnTheCanvas()
+        {
+            Rectangle invalid = Rectangle.Empty;
+            ElementChangedHandler changed = delegate(Element element) { invalid = element.GetInvalidRectangle(); };
+            LabelElement parent = new LabelElement(changed, new Rectangle(50, 40, 100, 100), Color.Empty, Color.Black, SystemFonts.DefaultFont, StringAlignment.Near);
+            LabelElement child = new LabelElement(changed, new Rectangle(10, 10, 20, 20), Color.Empty, Color.Black, SystemFonts.DefaultFont, StringAlignment.Near);
+            parent.Children.Add(child);
+            child.Parent = parent;
+            using (Bitmap bitmap = new Bitmap(200, 200))
+            using (Graphics g = Graphics.FromImage(bitmap))
+                parent.Draw(g, new Point(50, 40), new Rectangle(0, 0, 200, 200));
+
+            child.Bounds = new Rectangle(40, 10, 20, 20);
+            Assert.Equal(new Rectangle(60, 50, 50, 20), invalid);
+        }
+
+        [Fact]
         public void StringFormatterWrapsAtWordsAndCutsASingleLineWithTheChosenEllipsis()
         {
             Font font = new Font(FontFamily.GenericSansSerif, 10f);
@@ -55,6 +73,11 @@ namespace MiviRo.Weather.Tests
             StringFormatter cutWithChar = new StringFormatter(text, font, 90, StringFormatOptions.SingleLine);
             Assert.Single(cutWithChar.TextLines);
             Assert.EndsWith("…", cutWithChar.TextLines[0].Text);
+
+            // a layout narrower than a character: a character a line, none lost
+            Task<StringFormatter> narrow = Task.Run(() => new StringFormatter("ab c", font, 2, StringFormatOptions.None));
+            Assert.True(narrow.Wait(5000));
+            Assert.Equal("abc", String.Concat(Array.ConvertAll(narrow.Result.TextLines, line => line.Text)));
         }
     }
 }

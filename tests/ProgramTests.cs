@@ -1,12 +1,15 @@
 using System;
 using System.Diagnostics;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using MiviRo.Drawing;
+using MiviRo.Net;
 using MiviRo.Weather.Elements;
 using MiviRo.Weather.Models;
 using Xunit;
@@ -61,6 +64,9 @@ namespace MiviRo.Weather.Tests
                 Assert.Equal(Color.FromArgb(0x66, 0x66, 0x66), Pixel(App.Field<SplashScene>(app.Main, "splashScene"), 5, 5));
                 // the logo, loaded through ImageUtil.LoadImage, and under it the memory and version lines
                 Assert.Equal(WeatherApp.LogoSize, WeatherApp.Logo.Size);
+                using (Bitmap bitmap = new Bitmap(10, 10))
+                using (Graphics g = Graphics.FromImage(bitmap))
+                    Assert.True(ImageUtil.DrawImage(g, WeatherApp.Logo, 0, 0));
                 Assert.True(LowerPartHolds(App.Field<SplashScene>(app.Main, "splashScene"), Color.White));
                 Assert.False(App.Field<MenuItem>(app.Main, "updateMenuItem").Enabled);
             }
@@ -240,8 +246,36 @@ namespace MiviRo.Weather.Tests
             return result;
         }
 
+        // what a server at the web proxy that answers with the reply gives
+        private static WeatherEventArgs FetchReply(string reply)
+        {
+            TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            ThreadPool.QueueUserWorkItem(delegate
+            {
+                using (TcpClient client = server.AcceptTcpClient())
+                using (StreamReader request = new StreamReader(client.GetStream()))
+                {
+                    while (request.ReadLine().Length > 0) { }
+                    byte[] answer = System.Text.Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\n\r\n" + reply);
+                    client.GetStream().Write(answer, 0, answer.Length);
+                }
+            });
+            IWebProxy weatherServer = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port);
+            try
+            {
+                return Fetch("98101");
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = weatherServer;
+                server.Stop();
+            }
+        }
+
         [Fact]
-        public void ANoticeComesWithTheWeatherWhileAnUnknownZipOrNoServerGivesANegativeCodeAndAMessage()
+        public void ANoticeComesWithTheWeatherWhileAnUnknownZipABrokenReplyOrNoServerGivesANegativeCodeAndAMessage()
         {
             Assert.NotNull(App.Server);
             WeatherEventArgs notice = Fetch("33101");
@@ -253,6 +287,28 @@ namespace MiviRo.Weather.Tests
             Assert.True(unknown.ResponseCode < 0);
             Assert.Equal("No weather is known for the zip code 11111.", unknown.ResponseMessage);
             Assert.Null(unknown.Weather);
+
+            // a reply without a response code, or whose weather can't be read, is an error, not a crash
+            foreach (string reply in new string[] { "city=Seattle", "response_code=0&city=Seattle" })
+            {
+                WeatherEventArgs broken = FetchReply(reply);
+                Assert.Equal(-1, broken.ResponseCode);
+                Assert.Contains("Please try again later", broken.ResponseMessage);
+                Assert.Null(broken.Weather);
+            }
+
+            // '+' is an escaped space, an escaped '+' stays; the dates are read the same in any culture
+            Assert.Equal("1+2 mph", NetHelper.UnescapeDataString("1%2B2+mph"));
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal("Seattle", App.Forecast("98101").Location.City);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
 
             IWebProxy server = WebRequest.DefaultWebProxy;
             WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:1");

@@ -399,9 +399,10 @@ namespace MiviRo.Weather.Models
 
                 System.IO.StreamReader stream = new System.IO.StreamReader(response.GetResponseStream(), System.Text.Encoding.ASCII);
                 string buffer = NetHelper.UnescapeDataString(stream.ReadToEnd());
+                response.Close();
                 Dictionary<string, string> data = NetHelper.ParseNameValuePairs(buffer);
 
-                if (data["response_code"] != null)
+                if (data.ContainsKey("response_code"))
                     {
                     responseCode = Int32.Parse(data["response_code"]);
 
@@ -411,8 +412,6 @@ namespace MiviRo.Weather.Models
                     if (responseCode >= 0)
                         weather = new WeatherInfo(data);
                 }
-
-                response.Close();
             }
             catch (System.Net.WebException web)
             {
@@ -422,6 +421,11 @@ namespace MiviRo.Weather.Models
                     responseCode = -2;
                     response.Close();
                 }
+            }
+            catch (Exception)
+            {
+                // the reply can't be read
+                responseCode = -1;
             }
 
             if (getWeatherCompleted != null)
@@ -475,6 +479,7 @@ namespace MiviRo.Weather.Elements
                 bounds = new Rectangle(position.X, position.Y + Bounds.Height - ((int)versionSize.Height + WeatherApp.Margin.Height), Bounds.Width, (int)versionSize.Height);
 
                 g.DrawString(versionString, versionFont, brush, bounds, format);
+                format.Dispose();
             }
 
             versionFont.Dispose();

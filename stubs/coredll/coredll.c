@@ -6,6 +6,7 @@
  * Xlib on $DISPLAY); the device id is derived from /etc/machine-id; the GDI calls are the device's
  * renderer and only succeed, drawing nothing.
  */
+#include <errno.h>
 #include <stdio.h>
 #include <string.h>
 #include <sys/socket.h>
@@ -30,7 +31,8 @@ int GetLastError(void)
     return lastError;
 }
 
-/* The first process to create a name holds an abstract socket named after it for its lifetime. */
+/* The first process to create a name holds an abstract socket named after it for its lifetime.
+   The last error is also left in errno, where Mono reads it for SetLastError=true. */
 int CreateMutexW(void *attributes, int initialOwner, const char *name)
 {
     struct sockaddr_un address;
@@ -42,11 +44,11 @@ int CreateMutexW(void *attributes, int initialOwner, const char *name)
     int length = snprintf(address.sun_path + 1, sizeof(address.sun_path) - 1, "coredll-mutex-%08x",
                           Fnv1a(2166136261u, (const unsigned char *)name, strlen(name)));
     if (bind(fd, (struct sockaddr *)&address, sizeof(sa_family_t) + 1 + length) == 0) {
-        lastError = 0;
+        errno = lastError = 0;
         return fd;
     }
     close(fd);
-    lastError = ERROR_ALREADY_EXISTS;
+    errno = lastError = ERROR_ALREADY_EXISTS;
     return -1;
 }
 
@@ -145,6 +147,11 @@ void *CreatePen(int penStyle, int width, unsigned int color)
 void *CreateSolidBrush(unsigned int color)
 {
     return (void *)1;
+}
+
+int DeleteObject(void *gdiObject)
+{
+    return 1;
 }
 
 void *SelectObject(void *hdc, void *gdiObject)

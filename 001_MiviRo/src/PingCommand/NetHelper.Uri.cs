@@ -20,17 +20,17 @@ namespace MiviRo.Net {
                 String value = matches[i].Groups[2].Value;
                 if (value == null)
                     value = String.Empty;
-                dict.Add(name, value);
+                dict[name] = value;
             }
 
             return dict;
         }
         public static DateTime ParseHttpDateTime(string s) {
-            return DateTime.ParseExact(s, "ddd MMM d H:m:s UTC yyyy", null);
+            return DateTime.ParseExact(s, "ddd MMM d H:m:s UTC yyyy", System.Globalization.CultureInfo.InvariantCulture);
         }
         public static string UnescapeDataString(string s) {
-            string t = Uri.UnescapeDataString(s);
-            t = t.Replace('+', ' ');
+            string t = s.Replace('+', ' ');
+            t = Uri.UnescapeDataString(t);
             return t;
         }
     }

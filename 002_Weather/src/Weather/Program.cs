@@ -19,7 +19,7 @@ namespace MiviRo.Weather
       [DllImport("coredll.dll", EntryPoint="GetLastError")]
       private static extern int GetLastError();
 
-		[DllImport("coredll.dll", EntryPoint="CreateMutexW")]
+		[DllImport("coredll.dll", EntryPoint="CreateMutexW", SetLastError=true)]
 		private static extern int CreateMutex(IntPtr lpMutexAttributes, 
          bool InitialOwner, string MutexName);
 		
@@ -33,7 +33,7 @@ namespace MiviRo.Weather
          string thisFormName = Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName + "-CB";
 
 			if ((CreateMutex(IntPtr.Zero, true, thisFormName) != 0) &&
-		      GetLastError() == ERROR_ALREADY_EXISTS)
+		      Marshal.GetLastWin32Error() == ERROR_ALREADY_EXISTS)
 		   {
 		   	IntPtr
 		   		hWnd = FindWindow(null, "Weather");

@@ -225,6 +225,8 @@ namespace MiviRo.Drawing
                     Type.GetTypeFromCLSID(new Guid(0x327abda8, 0x072b, 0x11d3, 0x9d, 0x7b, 0x00, 0x00, 0xf8, 0x1e, 0xf3, 0x2e)));
 
                 IImage image = null;
+                // the image decodes from the buffer as it is asked for: keep the buffer where it is
+                GCHandle pinnedBytes = GCHandle.Alloc(bytes, GCHandleType.Pinned);
                 hr = factory.CreateImageFromBuffer(
                     bytes,
                     (uint)len,
@@ -253,6 +255,10 @@ namespace MiviRo.Drawing
 
                 bits.UnlockBits(ref data);
                 retVal.UnlockBits(toData);
+                Marshal.ReleaseComObject(bits);
+                Marshal.ReleaseComObject(image);
+                Marshal.ReleaseComObject(factory);
+                pinnedBytes.Free();
             }
             return retVal;
         }
@@ -304,8 +310,8 @@ namespace MiviRo.Drawing
         /// <returns>A bitmap created from the stream of the png.</returns>
         public static Bitmap LoadImage(string name)
         {
-            Stream stream = Assembly.GetCallingAssembly().GetManifestResourceStream(name);
-            return LoadImage(stream, 0, 0);
+            using (Stream stream = Assembly.GetCallingAssembly().GetManifestResourceStream(name))
+                return LoadImage(stream, 0, 0);
         }
 
         /// <summary>
@@ -321,8 +327,8 @@ namespace MiviRo.Drawing
         /// <returns>A bitmap created from the stream of the png.</returns>
         public static Bitmap LoadImage(string name, int width, int height)
         {
-            Stream stream = Assembly.GetCallingAssembly().GetManifestResourceStream(name);
-            return LoadImage(stream, width, height);
+            using (Stream stream = Assembly.GetCallingAssembly().GetManifestResourceStream(name))
+                return LoadImage(stream, width, height);
         }
 
         /// <summary>
@@ -356,7 +362,7 @@ namespace MiviRo.Drawing
                     g.ReleaseHdc(gHdc);
                 }
             }
-            return result == 0;
+            return result > 0;
         }
 
         public static bool DrawImage(Graphics g, Bitmap bitmap, int x, int y)

@@ -33,10 +33,11 @@ namespace MiviRo.Drawing
 
         private void OnTimerTicked(object o)
         {
-            if (textItems != null && textItems.Length > 0)
+            string[] items = textItems; // TextItems may be set meanwhile
+            if (items != null && items.Length > 0)
             {
-                textItemsIndex = (textItemsIndex + 1) % textItems.Length;
-                Text = textItems[textItemsIndex];
+                textItemsIndex = (textItemsIndex + 1) % items.Length;
+                Text = items[textItemsIndex];
             }
             else Text = string.Empty;            
         }

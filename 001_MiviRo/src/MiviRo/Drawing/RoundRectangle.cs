@@ -20,6 +20,8 @@ namespace MiviRo.Drawing
         [DllImport("coredll.dll")]
         private static extern IntPtr CreateSolidBrush(uint color);
         [DllImport("coredll.dll")]
+        private static extern bool DeleteObject(IntPtr hGdiObj);
+        [DllImport("coredll.dll")]
         private static extern bool RoundRect(IntPtr hdc, int leftRect, int topRect, int rightRect, int bottomRect,
             int width, int height);
 
@@ -34,6 +36,8 @@ namespace MiviRo.Drawing
             RoundRect(hdc, rect.X, rect.Y, rect.X + rect.Width, rect.Y + rect.Height, cornerSize, cornerSize);
             SelectObject(hdc, prevPenHandle);
             SelectObject(hdc, prevBrushHandle);
+            DeleteObject(penHandle);
+            DeleteObject(brushHandle);
 
             g.ReleaseHdc(hdc);
         }
@@ -51,6 +55,8 @@ namespace MiviRo.Drawing
             RoundRect(hdc, rect.X, rect.Y, rect.X + rect.Width, rect.Y + rect.Height, cornerWidth, cornerHeight);
             SelectObject(hdc, prevPenHandle);
             SelectObject(hdc, prevBrushHandle);
+            DeleteObject(penHandle);
+            DeleteObject(brushHandle);
 
             g.ReleaseHdc(hdc);
         }

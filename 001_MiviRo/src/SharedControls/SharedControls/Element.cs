@@ -73,7 +73,7 @@ namespace MiviRo.Drawing {
             if (changed) {
                 rc = Bounds;
                 rc.Offset(point.X, point.Y);
-                rc = Union(bounds, lastBounds);
+                rc = Union(rc, lastBounds);
             } else {
                 rc = GetInvalidRectangle(point.X, point.Y);
                 rc.Offset(point.X, point.Y);
@@ -104,7 +104,8 @@ namespace MiviRo.Drawing {
             this.lastBounds = clip;
 
             Point point = new Point(position.X, position.Y);
-            g.Clip = new Region(clip);
+            using (Region region = new Region(clip))
+                g.Clip = region;
 
             position.Offset(-offset.X, -offset.Y);
 

@@ -210,10 +210,10 @@ namespace MiviRo.Drawing {
                                     break;
                                 sizeLine = MeasureString(g, word, font);
                                 if (sizeLine.Width > layoutSize.Width) {
-                                    for (int j = 1; j < word.Length; j++) {
+                                    for (int j = 1; j <= word.Length; j++) {
                                         Size sizeSubword = MeasureString(g, word.Substring(0, j), font);
                                         if (sizeSubword.Width >= layoutSize.Width || j >= word.Length - 1) {
-                                            line = word.Substring(0, j - 1);
+                                            line = word.Substring(0, Math.Max(1, j - 1));
                                             sizeLine = MeasureString(g, line, font);
                                             word = line;
                                         }
