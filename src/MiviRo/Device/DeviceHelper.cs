@@ -7,9 +7,9 @@ namespace MiviRo.Device {
         [DllImport("coredll.dll")]
         private extern static int GetDeviceUniqueID(
             [In, Out] byte[] appdata,
-            int cbApplictionData,
+            int cbApplicationData,
             int dwDeviceIDVersion,
-            [In, Out] byte[] deviceIDOuput,
+            [In, Out] byte[] deviceIDOutput,
             out uint pcbDeviceIDOutput
         );
         public static string GetDeviceID(string AppString) {

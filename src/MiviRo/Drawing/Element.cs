@@ -187,17 +187,17 @@ namespace MiviRo.Drawing {
         private void DebugDrawOutline(Graphics g, Point position, Rectangle clip) {
             g.DrawRectangle(new Pen(Color.MidnightBlue), new Rectangle(clip.X, clip.Y, clip.Width - 1, clip.Height - 1));
 
-            Font blah = new Font("Arial", 5, FontStyle.Regular);
+            Font labelFont = new Font("Arial", 5, FontStyle.Regular);
 
             string label = ElementId;
-            SizeF size = g.MeasureString(label, blah);
+            SizeF size = g.MeasureString(label, labelFont);
             Rectangle rc = new Rectangle(clip.X + clip.Width - (int)size.Width - 2, clip.Y + clip.Height - (int)size.Height, ((int)size.Width + 3), (int)size.Height + 1);
             g.FillRectangle(new SolidBrush(Color.MidnightBlue), rc);
             rc.X += 1;
 
-            g.DrawString(label, blah, new SolidBrush(Color.LightGray), rc);
+            g.DrawString(label, labelFont, new SolidBrush(Color.LightGray), rc);
 
-            blah.Dispose();
+            labelFont.Dispose();
         }
         #endregion
     }

@@ -54,7 +54,7 @@ namespace MiviRo.Drawing {
         protected virtual void OnDrawUp(Graphics g, Point position, bool visible, ScrollableElement content) { }
         protected virtual void OnDrawDown(Graphics g, Point position, bool visible, ScrollableElement content) { }
         protected virtual void OnDrawLeftRight(Graphics g, Point position, bool leftVisible, bool rightVisible, ScrollableElement content) { }
-        protected virtual void OnDrawUpDown(Graphics g, Point position, bool upVisible, bool boolDownVisible, ScrollableElement content) { }
+        protected virtual void OnDrawUpDown(Graphics g, Point position, bool upVisible, bool downVisible, ScrollableElement content) { }
         protected virtual void OnDrawLeftRightUpDown(Graphics g, Point position, bool leftVisible, bool rightVisible, bool upVisible, bool downVisible, ScrollableElement content) { }
     }
 }

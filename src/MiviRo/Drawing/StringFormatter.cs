@@ -148,7 +148,7 @@ namespace MiviRo.Drawing {
             foreach (TextLine textLine in TextLines) {
                 int left = x;
                 switch (HorizontalAlignment) {
-                    case StringFormatFlags.Top:
+                    case StringFormatFlags.Left:
                         left = left;
                         break;
                     case StringFormatFlags.Center:

@@ -57,7 +57,7 @@ namespace MiviRo.Weather.Elements
         {
         }
 
-        protected override void OnDrawUpDown(Graphics g, Point position, bool upVisible, bool boolDownVisible, ScrollableElement content)
+        protected override void OnDrawUpDown(Graphics g, Point position, bool upVisible, bool downVisible, ScrollableElement content)
         {
         }
 
