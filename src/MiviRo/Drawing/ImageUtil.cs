@@ -367,7 +367,7 @@ namespace MiviRo.Drawing
 
         public static bool DrawImage(Graphics g, Bitmap bitmap, int x, int y)
         {
-            return DrawImage(g, bitmap, x, y, 255);
+            return DrawImage(g, bitmap, x, y, (byte)SourceConstantAlpha.Opaque);
         }
 
         public static bool DrawImage(Graphics g, Bitmap bitmap, int x, int y, byte alpha)

@@ -136,7 +136,6 @@ namespace MiviRo.Drawing {
             int top = y;
             switch (VerticalAlignment) {
                 case StringFormatFlags.Top:
-                    top = top;
                     break;
                 case StringFormatFlags.Middle:
                     top += Math.Max(0, ((layoutSize.Height < 1 ? size.Height : layoutSize.Height) - size.Height) / 2);
@@ -149,7 +148,6 @@ namespace MiviRo.Drawing {
                 int left = x;
                 switch (HorizontalAlignment) {
                     case StringFormatFlags.Left:
-                        left = left;
                         break;
                     case StringFormatFlags.Center:
                         left += Math.Max(0, (layoutSize.Width - textLine.Size.Width + 1) / 2);

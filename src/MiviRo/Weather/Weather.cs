@@ -253,7 +253,7 @@ namespace MiviRo.Weather.Elements
             Font captionFont = GetBestFontSize(DefaultFont, (layoutPortrait ? (int)(iconSize.Height * .3) : (int)(iconSize.Height * .6)));
             SizeF captionSize = g.MeasureString("Los Angeles, CA", captionFont);
             Rectangle captionBounds = new Rectangle(margin, margin, Bounds.Width - margin * 2, (int)captionSize.Height);
-            caption = new LabelElement(changedHandler, captionBounds, Color.Empty, Color.White, captionFont, global::System.Drawing.StringAlignment.Near);
+            caption = new LabelElement(changedHandler, captionBounds, Color.Empty, Color.White, captionFont, StringAlignment.Near);
             Children.Add(caption);
 
             // large temperature display
@@ -266,14 +266,14 @@ namespace MiviRo.Weather.Elements
             else
                 temperatureBounds = new Rectangle(iconBounds.X - margin - (int)temperatureSize.Width, bounds.Height / 2 - (int)(temperatureSize.Height / 2), (int)temperatureSize.Width, (int)temperatureSize.Height);
 
-            temperature = new LabelElement(changedHandler, temperatureBounds, Color.Empty, Color.White, temperatureFont, (layoutPortrait ? global::System.Drawing.StringAlignment.Near : global::System.Drawing.StringAlignment.Far));
+            temperature = new LabelElement(changedHandler, temperatureBounds, Color.Empty, Color.White, temperatureFont, (layoutPortrait ? StringAlignment.Near : StringAlignment.Far));
             Children.Add(temperature);
 
             // Conditions
             Font conditionsFont = GetBestFontSize(DefaultFont, (layoutPortrait ? (int)(iconSize.Height * .3) : (int)(iconSize.Height * .4)));
             SizeF conditionsSize = g.MeasureString("Chance of heavy rain", conditionsFont);
             Rectangle conditionsBounds = new Rectangle(margin, Bounds.Height - margin - (int)conditionsSize.Height, Bounds.Width - margin * 2, (int)conditionsSize.Height);
-            conditions = new LabelElement(changedHandler, conditionsBounds, Color.Empty, Color.White, conditionsFont, global::System.Drawing.StringAlignment.Near);
+            conditions = new LabelElement(changedHandler, conditionsBounds, Color.Empty, Color.White, conditionsFont, StringAlignment.Near);
             Children.Add(conditions);
 
             sizingImage.Dispose();
@@ -357,7 +357,7 @@ namespace MiviRo.Weather.Models
 
         static WeatherService()
         {
-            global::System.Reflection.Assembly executingAssembly = System.Reflection.Assembly.GetExecutingAssembly();
+            System.Reflection.Assembly executingAssembly = System.Reflection.Assembly.GetExecutingAssembly();
             System.Reflection.AssemblyName assemblyName = executingAssembly.GetName();
 
             Major = assemblyName.Version.Major.ToString();
@@ -382,10 +382,10 @@ namespace MiviRo.Weather.Models
             System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(uri);
             request.SendChunked = false;
             request.Timeout = RequestTimeout * 1000;
-            global::System.IAsyncResult result = request.BeginGetResponse(new AsyncCallback(EndGetWeather), request);
+            request.BeginGetResponse(new AsyncCallback(EndGetWeather), request);
         }
 
-        public void EndGetWeather(global::System.IAsyncResult result)
+        public void EndGetWeather(IAsyncResult result)
         {
             System.Net.WebRequest request = (System.Net.WebRequest)result.AsyncState;
 
@@ -464,7 +464,7 @@ namespace MiviRo.Weather.Elements
                 ImageUtil.DrawImage(g, WeatherApp.Logo, position.X + Bounds.Width / 2 - WeatherApp.LogoSize.Width / 2, position.Y + Bounds.Height / 2 - (WeatherApp.LogoSize.Height / 2 + (int)versionFont.Size + WeatherApp.Margin.Height));
 
                 StringFormat format = new StringFormat(StringFormatFlags.NoClip);
-                format.Alignment = global::System.Drawing.StringAlignment.Center;
+                format.Alignment = StringAlignment.Center;
 
                 String versionString = String.Format("Beta 1       Version {0}.{1}.{2}", WeatherService.Major, WeatherService.Minor, WeatherService.Build);
 

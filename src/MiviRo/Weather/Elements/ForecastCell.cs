@@ -46,8 +46,7 @@ namespace MiviRo.Weather.Elements
 
         public static int GetCellWidth()
         {
-            Size iconSize = WeatherIcon.DefaultIconSize;
-            return iconSize.Width;
+            return WeatherIcon.DefaultIconSize.Width;
         }
        
         public ForecastCell(ElementChangedHandler changedHandler, Rectangle bounds, ForecastItem forecast)
